@@ -1,0 +1,6 @@
+namespace ACP_network
+{
+    class CoreACP : AuthenticationModule
+    {
+    }
+}

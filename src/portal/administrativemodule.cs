@@ -1,0 +1,29 @@
+namespace ACP_network
+{
+    internal interface IAdministrativeModuleLocal
+    {
+        string ChoseActivumLocal(int numberActivum);
+    }
+    class AdministrativeModule{
+        // testovací uživatelé:
+        private string[] user = { "fvomacka", "Heslo." };
+
+
+        // nabídka aktiv:
+        public string ChoseActivumLocal(int numberActivum)
+        {
+            string chosenActivum = "0";
+            switch (numberActivum)
+            {
+                case 1:
+                    chosenActivum = "C:\\dp\\data\\test1.txt";
+                    break;
+                case 2:
+                    chosenActivum = "C:\\dp\\data\\test.txt";
+                    break;
+            }
+            return chosenActivum;
+        }
+    }
+       
+}
