@@ -17,10 +17,10 @@ namespace ACP_network
             switch (numberActivum)
             {
                 case 1:
-                    chosenActivum = "C:\\dp\\data\\test.pdf";
+                    chosenActivum = "data/test.pdf";
                     break;
                 case 2:
-                    chosenActivum = "C:\\dp\\data\\test.txt";
+                    chosenActivum = "data/test.txt";
                     break;
             }
             return chosenActivum;
@@ -47,7 +47,7 @@ namespace ACP_network
         {
             this.logUsr = logUsr;
             DateTime date = DateTime.Now;
-            using (StreamWriter w = new StreamWriter("C:\\dp\\data\\log.txt", true))
+            using (StreamWriter w = new StreamWriter("data/log.txt", true))
             {
                 w.WriteLine("{0} | {1} | heslo {2} | pristup k aktivu {3} ", date, logUsr, autoriezedLocal, ActivumPolicyLocal());
                 w.Flush();

@@ -29,7 +29,7 @@ namespace ACP_network
 
             // Hlášení 2: Offer
             // Specifikuje nabízené aktiva
-            string nabidka = "ACPserver nabizi tyto aktiva:\n 01 - test.txt";
+            string nabidka = "ACPserver nabizi tyto aktiva:\n 02 - test.txt";
             //CHAP pro detekci správného klienta
 
             // ID pro challenge hlášení
@@ -161,9 +161,9 @@ namespace ACP_network
                 coACP.SendMessageCHAP(responseHlaseni);
 
                 // Přijetí vytvořeného souboru nebo hláška o chybějícím spojení:
-                coACP.SaveFile(@"c:\test.txt");
-                if (File.Exists(@"c:\test.txt"))
-                Process.Start(@"c:\test.txt");
+                coACP.SaveFile("test.txt");
+                if (File.Exists("test.txt"))
+                Process.Start(new ProcessStartInfo("test.txt") { UseShellExecute = true });
 
                 Console.ReadKey();
             }

@@ -16,10 +16,10 @@ namespace ACP_network
             switch (numberActivum)
             {
                 case 1:
-                    chosenActivum = "C:\\dp\\data\\test1.txt";
+                    chosenActivum = "data/test1.txt";
                     break;
                 case 2:
-                    chosenActivum = "C:\\dp\\data\\test.txt";
+                    chosenActivum = "data/test.txt";
                     break;
             }
             return chosenActivum;

@@ -34,10 +34,10 @@ namespace ACP_network
             switch (numberActivum)
             {
                 case 1:
-                    chosenActivum = "C:\\dp\\data\\test.pdf";
+                    chosenActivum = "data/test.pdf";
                     break;
                 case 2:
-                    chosenActivum = "C:\\dp\\data\\test.txt";
+                    chosenActivum = "data/test.txt";
                     break;
             }
             return chosenActivum;

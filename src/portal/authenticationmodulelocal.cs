@@ -62,7 +62,7 @@ namespace ACP_network
             {
             if (AuthorizedLocal() && ActivumPolicyLocal())
                 {
-                    System.Diagnostics.Process.Start(soubor);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(soubor) { UseShellExecute = true });
                 }
                 else
                 {
@@ -81,10 +81,10 @@ namespace ACP_network
             switch (numberActivum)
             {
                 case 1:
-                    chosenActivum = "C:\\dp\\data\\test.pdf";
+                    chosenActivum = "data/test.pdf";
                     break;
                 case 2:
-                    chosenActivum = "C:\\dp\\data\\test.txt";
+                    chosenActivum = "data/test.txt";
                     break;
             }
             return chosenActivum;
@@ -95,7 +95,7 @@ namespace ACP_network
         {
             this.logUsr = logUsr;
             DateTime date = DateTime.Now;
-            using (System.IO.StreamWriter w = new System.IO.StreamWriter("C:\\dp\\data\\log.txt", true))
+            using (System.IO.StreamWriter w = new System.IO.StreamWriter("data/log.txt", true))
             {
                 w.WriteLine("{0} | {1} | heslo {2} | pristup k aktivu {3} ", date, logUsr, AuthorizedLocal(), ActivumPolicyLocal());
                 w.Flush();
