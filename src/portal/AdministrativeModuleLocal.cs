@@ -7,13 +7,15 @@ namespace ACP_network
     {
         protected string logUsr;
         protected string logPwd;
+        // naposledy zvolené aktivum, každý seznam níže povoluje jen své aktivum
+        protected string chosenActivum;
         public string[] testTxt = { "fvomacka", "pnovak" };
         public string[] testPdf = { "jerry" };
 
         // nabídka aktiv:
         public string ChoseActivumLocal(int numberActivum)
         {
-            string chosenActivum = "0";
+            chosenActivum = "0";
             switch (numberActivum)
             {
                 case 1:
@@ -31,12 +33,12 @@ namespace ACP_network
         {
             for (int i = 0; i < testTxt.Length; i++)
             {
-                if (testTxt[i] == logUsr)
+                if (testTxt[i] == logUsr && chosenActivum != "data/test.pdf")
                     return true;
             }
             for (int i = 0; i < testPdf.Length; i++)
             {
-                if (testPdf[i] == logUsr)
+                if (testPdf[i] == logUsr && chosenActivum != "data/test.txt")
                     return true;
             }
             return false;

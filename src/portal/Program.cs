@@ -116,7 +116,7 @@ namespace ACP_network
                                 string finish = coACP.Finish(identifierChall, nena15Clien);
                                 //tu poslat cestu k souboru - v závislosti na přístupu
                                 AuthenticationModuleLocal localACP = new AuthenticationModuleLocal();
-                                if (nena15Clien == "mas pristup k aktivum") coACP.SendFile(localACP.ChoseActivumLocal(Convert.ToInt16(coACP.LastElement)));
+                                if (nena15Clien == "mas pristup k aktivum" && int.TryParse(coACP.LastElement, out int cisloAktiva)) coACP.SendFile(localACP.ChoseActivumLocal(cisloAktiva));
                                 break;
                         }
                         if (!dokonceno)

@@ -14,6 +14,8 @@ namespace ACP_network
     {
         protected string logUsr;
         protected string logPwd;
+        // naposledy zvolené aktivum, každý seznam níže povoluje jen své aktivum
+        protected string chosenActivum;
 
         // testovací uživatelé pro roli klienta:
         protected string[] user = { "fvomacka", "heslo." };
@@ -44,12 +46,12 @@ namespace ACP_network
         {
             for (int i = 0; i < testTxt.Length; i++)
             {
-                if (testTxt[i] == logUsr)
+                if (testTxt[i] == logUsr && chosenActivum != "data/test.pdf")
                     return true;
             }
             for (int i = 0; i < testPdf.Length; i++)
             {
-                if (testPdf[i] == logUsr )
+                if (testPdf[i] == logUsr && chosenActivum != "data/test.txt" )
                     return true;
             }
             return false;
@@ -77,7 +79,7 @@ namespace ACP_network
         // nabídka aktiv:
         public string ChoseActivumLocal(int numberActivum)
         {
-            string chosenActivum = "0";
+            chosenActivum = "0";
             switch (numberActivum)
             {
                 case 1:

@@ -90,7 +90,7 @@ namespace ACP_network
                 Console.WriteLine("PRIJATO:: {0}\n", response);
 
                 string[] splitSpolu = response.Split('|');
-                if (splitSpolu.Length < 5)
+                if (splitSpolu.Length < 6)
                 {
                     //Chyba
                 }
@@ -123,7 +123,7 @@ namespace ACP_network
         //podpůrná metoda CHAP pro zaslání hodnoty (specifikace)
         public string ReciveMessageCHAPString()
         {
-            string LastElement;
+            string LastElement = String.Empty;
             try
             {
                 client = listener.AcceptTcpClient();
@@ -138,7 +138,7 @@ namespace ACP_network
 
                 string[] splitSpolu = response.Split('|');
                 //Vyhodnocení správného klienta
-                if (OriginClientID != splitSpolu[4])
+                if (splitSpolu.Length < 6 || OriginClientID != splitSpolu[4])
                 {
                     //CHyba
                 }
@@ -146,6 +146,7 @@ namespace ACP_network
                 {
 
 
+                    LastElement = splitSpolu[5];
                     //Odpověř 
                     Byte[] msg = System.Text.Encoding.Default.GetBytes(response);
                     stream.Write(msg, 0, msg.Length);
@@ -155,7 +156,7 @@ namespace ACP_network
                 stream.Close();
                 client.Close();
 
-                return splitSpolu[5];
+                return LastElement;
             }
             catch (SocketException e)
             {
@@ -229,7 +230,7 @@ namespace ACP_network
 
                 string[] splitSpolu = response.Split('|');
 
-                LastElement = splitSpolu[5];
+                LastElement = splitSpolu.Length < 6 ? "chyba" : splitSpolu[5];
             }
             catch (SocketException e)
             {
@@ -304,7 +305,7 @@ namespace ACP_network
                     client.Close();
             }
             listener.Stop();
-            return false;
+            return true;
 
         }
 #endregion Prenos souboru

@@ -29,7 +29,9 @@ namespace ACP_network
             Assert.False(new AuthenticationModuleLocal("fvomacka", "letadlo").AuthorizedLocal());
 
             Assert.True(File.Exists(fvomacka.ChoseActivumLocal(1)));
+            Assert.False(fvomacka.ActivumPolicyLocal()); // test.pdf jen pro testPdf
             Assert.True(File.Exists(fvomacka.ChoseActivumLocal(2)));
+            Assert.True(fvomacka.ActivumPolicyLocal());
             Assert.Equal("0", fvomacka.ChoseActivumLocal(3));
         }
 

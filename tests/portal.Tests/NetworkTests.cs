@@ -37,7 +37,7 @@ namespace ACP_network
                 string challengeSrvRecive = client.SendMessageCHAPstring(client.Specification("00000001", "2"));
                 client.SendMessageCHAP(client.Specification("00000001", "fvomacka"));
                 client.SendMessageCHAP(client.Response("00000001", new AuthenticationModule().HashCalculation("fvomacka", "Heslo.", challengeSrvRecive)));
-                client.SaveFile("test.txt");
+                Assert.True(client.SaveFile("test.txt"));
             });
 
             await Task.WhenAll(serverTask, clientTask).WaitAsync(TimeSpan.FromSeconds(30));
@@ -46,21 +46,38 @@ namespace ACP_network
         }
 
         [Fact]
-        public async Task ServerRefusesAnotherClient()
+        public async Task ServerRefusesAnotherClientAndShortMessages()
         {
             CommunicationModule server = new CommunicationModule();
             server.ListenerServer();
-            Task<bool[]> serverTask = Task.Run(() =>
+            Task serverTask = Task.Run(() =>
             {
-                bool[] prijato = { server.ReciveMessageCHAP("offer"), server.ReciveMessageCHAP("request") };
-                server.CloseSession();
-                return prijato;
+                try
+                {
+                    Assert.True(server.ReciveMessageCHAP("offer"));
+                    Assert.False(server.ReciveMessageCHAP("request"));
+                    Assert.False(server.ReciveMessageCHAP("request"));
+                    Assert.Equal(string.Empty, server.ReciveMessageCHAPString());
+                    Assert.Equal(string.Empty, server.ReciveMessageCHAPString());
+                }
+                finally
+                {
+                    server.CloseSession();
+                }
             });
-            CommunicationModule client = new CommunicationModule();
-            client.SendMessageCHAP(client.Start("00000001", ""));
-            client.SendMessageCHAP(client.Specification("00000002", "2"));
+            Task clientTask = Task.Run(() =>
+            {
+                CommunicationModule client = new CommunicationModule();
+                client.SendMessageCHAP(client.Start("00000001", ""));
+                // jiny klient nedostane odpoved
+                Assert.Equal("chyba", client.SendMessageCHAPstring(client.Specification("00000002", "2")));
+                // zprava s peti poli
+                client.SendMessageCHAP("1|0000|110|00000021|00000001");
+                client.SendMessageCHAP(client.Specification("00000002", "pepa"));
+                client.SendMessageCHAP("1|0000|110|00000021|00000001");
+            });
 
-            Assert.Equal(new[] { true, false }, await serverTask.WaitAsync(TimeSpan.FromSeconds(30)));
+            await Task.WhenAll(serverTask, clientTask).WaitAsync(TimeSpan.FromSeconds(30));
         }
     }
 }
