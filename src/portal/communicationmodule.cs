@@ -283,6 +283,13 @@ namespace ACP_network
             int port = 8010;
             TcpListener listener = new TcpListener(ipServer, port);
             listener.Start();
+            // bez přístupu se server nepřipojí: hláška o chybějícím spojení místo nekonečného čekání
+            if (!listener.Server.Poll(5000000, SelectMode.SelectRead))
+            {
+                listener.Stop();
+                Console.WriteLine("\nchybi spojeni se serverem, soubor nebyl prijat");
+                return false;
+            }
             //Klient se připojil
             TcpClient client = listener.AcceptTcpClient();
             try

@@ -75,6 +75,8 @@ namespace ACP_network
                 client.SendMessageCHAP("1|0000|110|00000021|00000001");
                 client.SendMessageCHAP(client.Specification("00000002", "pepa"));
                 client.SendMessageCHAP("1|0000|110|00000021|00000001");
+                // odmitnutemu klientovi server nic neposle a klient neceka donekonecna
+                Assert.False(client.SaveFile("test.txt"));
             });
 
             await Task.WhenAll(serverTask, clientTask).WaitAsync(TimeSpan.FromSeconds(30));
