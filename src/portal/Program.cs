@@ -36,7 +36,7 @@ namespace ACP_network
             string identifierChall = coACP.IdCalculation();
 
             //v případě spolupráce se serverem zpráva, když jsem server:
-            string nena15Clien = "";
+            string zpravaKlientovi = "";
 
             //Vygenerování náhodného chalange, výzva pro server
             string chalenge = autenticoACP.GetChallenge();
@@ -103,20 +103,20 @@ namespace ACP_network
                                 Console.WriteLine("{0}", clientHashRecive);
                                 if (autenticoACP.AuthorizedCHAP(hashSrv, clientHashRecive)) //Když se hashe rovnají, uživatel je přihlášen a může se podívat na aktivum:
                                 {
-                                    nena15Clien = "mas pristup k aktivum";
+                                    zpravaKlientovi = "mas pristup k aktivum";
                                     Console.WriteLine("Uzivatel ma pristup k aktivum");
                                 }
                                 else //když nejsou hashe shodné:
                                 {
-                                    nena15Clien = "nemas pristup k ativum";
+                                    zpravaKlientovi = "nemas pristup k ativum";
                                     Console.WriteLine("Uzivatel nema pristup k aktivum");
                                 }
                                 break;
                             case 2:
-                                string finish = coACP.Finish(identifierChall, nena15Clien);
+                                string finish = coACP.Finish(identifierChall, zpravaKlientovi);
                                 //tu poslat cestu k souboru - v závislosti na přístupu
                                 AuthenticationModuleLocal localACP = new AuthenticationModuleLocal();
-                                if (nena15Clien == "mas pristup k aktivum" && int.TryParse(coACP.LastElement, out int cisloAktiva)) coACP.SendFile(localACP.ChoseActivumLocal(cisloAktiva));
+                                if (zpravaKlientovi == "mas pristup k aktivum" && int.TryParse(coACP.LastElement, out int cisloAktiva)) coACP.SendFile(localACP.ChoseActivumLocal(cisloAktiva));
                                 break;
                         }
                         if (!dokonceno)
